@@ -6,6 +6,7 @@ using FlaUI.Core;
 using UIAutomation.Core.Java;
 using FlaUI.Core.AutomationElements;
 using System.Windows.Forms;
+using Application = System.Windows.Forms.Application;
 using FlaUI.Core.Input;
 using FlaUI.Core.Definitions;
 
