@@ -29,9 +29,9 @@ namespace UIAutomation
     /// <returns>The first window that matches the specified name; otherwise, null.</returns>
     public IWindow GetWindow(string appName)
     {
-      // Each call creates and disposes its own UIA3 automation, so the returned Windows window
-      // wraps an element from an automation that is already disposed when this method returns.
-      using var automation = new UIA3Automation();
+      // Each call creates its own UIA3 automation and leaves it undisposed, as the returned Windows
+      // window wraps one of its elements and searches through it later.
+      var automation = new UIA3Automation();
       foreach (var window in automation.GetDesktop().FindAllChildren())
       {
         if (window.Name == appName)
@@ -72,7 +72,7 @@ namespace UIAutomation
     /// </summary>
     public ElementNode GetFullElementTree(int? maxDepth = 4, int? childLimitPerNode = 200)
     {
-      using var automation = new UIA3Automation();
+      var automation = new UIA3Automation();
       var root = new WindowsElement(automation.GetDesktop());
       // The root path is "Desktop", so child paths start with "Desktop/..." instead of "/...".
       return BuildNode(root, "Desktop", maxDepth, childLimitPerNode);
@@ -88,7 +88,7 @@ namespace UIAutomation
     /// does not exist.</returns>
     public ElementNode GetElementTree(string windowName, int? maxDepth = 10, int? childLimitPerNode = 200)
     {
-      using var automation = new UIA3Automation();
+      var automation = new UIA3Automation();
       foreach (var window in automation.GetDesktop().FindAllChildren())
       {
         if (window.Name == windowName)
@@ -110,7 +110,7 @@ namespace UIAutomation
     public List<ElementNode> ListWindowNodes(int? maxDepth = 2, int? childLimitPerNode = 10)
     {
       var result = new List<ElementNode>();
-      using var automation = new UIA3Automation();
+      var automation = new UIA3Automation();
       var rootChildren = automation.GetDesktop().FindAllChildren();
 
       foreach (var windowOrChild in rootChildren)

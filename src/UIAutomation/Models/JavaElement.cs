@@ -68,7 +68,7 @@ public class JavaElement : IElement
   /// <param name="element">A Java element.</param>
   internal JavaElement(NativeJavaElement element)
   {
-    // Each element gets its own overlay manager, which Dispose never releases.
+    // Each element gets its own overlay manager, which Dispose releases.
     _overlayManager = new WinFormsOverlayManager();
     Element = element;
     // Values are copied when created and not refreshed, so a Java control that moves later keeps
@@ -147,7 +147,7 @@ public class JavaElement : IElement
   public string GetImageAsBase64()
   {
     // Uses the native element's current bounds instead of the copied X/Y values.
-    var page = Capture.Rectangle(new Rectangle(this.Element.X, this.Element.Y, this.Element.Width, this.Element.Height));
+    using var page = Capture.Rectangle(new Rectangle(this.Element.X, this.Element.Y, this.Element.Width, this.Element.Height));
     Image img = page.Bitmap;
     using (var stream = new MemoryStream())
     {
@@ -186,6 +186,7 @@ public class JavaElement : IElement
 
     try
     {
+      _overlayManager.Dispose();
       var element = Element;
       if (element == null)
       {

@@ -167,7 +167,7 @@ public class WindowsElement : IElement
   /// </summary>
   public string GetImageAsBase64()
   {
-    var image = Element.Capture();
+    using var image = Element.Capture();
     using (var stream = new MemoryStream())
     {
       image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
