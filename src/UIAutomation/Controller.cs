@@ -18,7 +18,7 @@ namespace UIAutomation
   /// </summary>
   /// <remarks>The Controller class retrieves window and element information of running applications. It integrates
   /// with UI Automation and Java accessibility to support UI analysis and control.</remarks>
-  public class Controller()
+  public class Controller
   {
     /// <summary>
     /// Attempts to retrieve the top-level window with the specified name.
@@ -224,7 +224,7 @@ namespace UIAutomation
         // If parent is "/", then we just do "/Window[1]" (not "//Window[1]").
         // The simplest approach is to do: parentPath + "/" + nodeTag
 
-        string childPath = ((currentPath == "/" ? "" : currentPath) + "/" + typeNameWithIndex);
+        string childPath = (currentPath == "/" ? "" : currentPath) + "/" + typeNameWithIndex;
 
         // Build child node recursively
         var childNode = BuildNode(child, childPath, childrenDepth, childLimitPerNode);
@@ -264,9 +264,8 @@ namespace UIAutomation
 
         case JavaElement javaEl:
           // Use the accessible role of the Java element:
-          var js = javaEl as JavaElement;
           // Prefers the English role name; an empty role falls through to "Element".
-          var role = js.Element.RoleInEnglish ?? js.Element.Role;
+          var role = javaEl.Element.RoleInEnglish ?? javaEl.Element.Role;
           if (!string.IsNullOrEmpty(role)) return role;
           break;
       }
