@@ -148,10 +148,9 @@ public class JavaElement : IElement
   {
     // Uses the native element's current bounds instead of the copied X/Y values.
     using var page = Capture.Rectangle(new Rectangle(this.Element.X, this.Element.Y, this.Element.Width, this.Element.Height));
-    Image img = page.Bitmap;
     using (var stream = new MemoryStream())
     {
-      img.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+      page.Bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
       return Convert.ToBase64String(stream.ToArray());
     }
   }

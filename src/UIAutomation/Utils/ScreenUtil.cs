@@ -1,7 +1,6 @@
 namespace UIAutomation.Utils;
 
 using System.Drawing;
-using System.Windows.Forms;
 
 /// <summary>
 /// Contains various helper functions for dealing with the screen.
@@ -18,9 +17,7 @@ internal class ScreenUtil
   /// <returns>A bitmap containing the screen area.</returns>
   public static Bitmap Capture(int x, int y, int width, int height)
   {
-    // The primary screen is read but not used; the coordinates are virtual-screen pixels, so the
-    // area may be on any monitor.
-    var size = Screen.PrimaryScreen;
+    // The coordinates are virtual-screen pixels, so the area may be on any monitor.
     Bitmap screenBmp = new(width, height);
     using (Graphics gr = Graphics.FromImage(screenBmp))
     {
