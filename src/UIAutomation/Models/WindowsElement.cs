@@ -107,7 +107,7 @@ public class WindowsElement : IElement
 
       return new WindowsWindow(window);
     }
-    catch (FlaUI.Core.Exceptions.PropertyNotSupportedException ex)
+    catch (FlaUI.Core.Exceptions.PropertyNotSupportedException)
     {
       return null;
     }
